@@ -13,6 +13,32 @@ namespace Models.Aqo
 
         public VTXEData[] Data { get; set; }
 
+        /// <summary>
+        /// Element usages (0x09D0).
+        /// </summary>
+        public enum EnumData
+        {
+            Position = 0x00,
+            BoneWeights = 0x01,
+            Normal = 0x02,
+            BoneIndices = 0x0B,
+            Texcoords = 0x10,
+            Texcoords1 = 0x11,
+            Tangent = 0x20,
+            Binormal = 0x21,
+        }
+
+        /// <summary>
+        /// Element types (0x09D1).
+        /// </summary>
+        public enum EnumType
+        {
+            Float2 = 2,
+            Float3 = 3,
+            Float4 = 4,
+            Ubyte4 = 5,
+        }
+
         public VTXE() : base() { }
 
         public VTXE(byte[] data)
