@@ -140,15 +140,16 @@ namespace Models.Aqo
 		{
 			var vsets = VSET.Data;
 			var psets = PSET.Data;
+			var vtxls = VTXL;
 			foreach (var m in MESH.Data)
 			{
 				Assert(m.IndexVSET >= 0 && m.IndexVSET < vsets.Length);
 				Assert(m.IndexPSET >= 0 && m.IndexPSET < psets.Length);
 			}
-			Assert(VTXE.Length >= vsets.Length && VTXL.Length >= vsets.Length);
+			Assert(VTXE.Length >= vsets.Length && vtxls.Length >= vsets.Length);
 			for (int i = 0; i < vsets.Length; i++)
 			{
-				Assert(VTXL[i]._89BA.Length == vsets[i].NumVert * vsets[i].VertSize);
+				Assert(vtxls[i]._89BA.Length == vsets[i].NumVert * vsets[i].VertSize);
 			}
 			foreach (var p in psets)
 			{
