@@ -82,7 +82,8 @@ namespace Models.Aqo
                 case 0x87:
                 case 0x88:
                 case 0x89:
-                    var count = (br.ReadByte() == 0x08 ? br.ReadByte() : br.ReadUInt16()) + 1;
+                    var width = br.ReadByte();
+                    var count = (int)(width == 0x08 ? br.ReadByte() : width == 0x10 ? br.ReadUInt16() : br.ReadUInt32()) + 1;
                     var bytes = br.ReadBytes(count * ElementSize(type));
                     // 4-byte arrays stay bytes, so that vertex data can be written in place.
                     return ElementSize(type) == 2 ? ConvertArray(bytes, typeof(ushort)) : bytes;
@@ -137,7 +138,7 @@ namespace Models.Aqo
                     WriteStruct(bw, (Matrix)value);
                     break;
                 default:
-                    // Arrays: the count minus one fits a byte (width 0x08) or a ushort (0x10).
+                    // Arrays: the count minus one fits a byte (width 0x08), a ushort (0x10) or a uint (0x18).
                     var bytes = (byte[])ConvertArray((Array)value, typeof(byte));
                     var count = bytes.Length / ElementSize(type) - 1;
                     if (count <= byte.MaxValue)
@@ -145,10 +146,15 @@ namespace Models.Aqo
                         bw.Write((byte)0x08);
                         bw.Write((byte)count);
                     }
-                    else
+                    else if (count <= ushort.MaxValue)
                     {
                         bw.Write((byte)0x10);
                         bw.Write((ushort)count);
+                    }
+                    else
+                    {
+                        bw.Write((byte)0x18);
+                        bw.Write((uint)count);
                     }
                     bw.Write(bytes);
                     break;

@@ -51,7 +51,7 @@ namespace Models.Aqo.Tests
         {
             var dir = TestModel.NewFolder();
             var f = TestModel.Read(TestModel.Bytes(true, true, TestModel.Chunks()));
-            var big = Enumerable.Range(0, 1200).Select(i => (byte)i).ToArray();
+            var big = Enumerable.Range(0, 280000).Select(i => (byte)i).ToArray();
             var vtxl = new VTXL();
             vtxl._89BA = big;
             f.OBJC.TotalNumVert = 300;
