@@ -38,6 +38,7 @@ namespace Models.Aqo
                 this.Params.AddRange(d.Params);
                 sIndex = false;
             }
+            Data = this.GenerateData.ToArray();
         }
 
         /// <summary>

@@ -35,6 +35,7 @@ namespace Models.Aqo
             // An empty input still writes the 0xFD end marker, so the chunk is never left without
             // one.
             Params.Add(new Param(0xFD));
+            Data = GenerateData.ToArray();
         }
 
         /// <summary>

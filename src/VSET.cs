@@ -29,6 +29,7 @@ namespace Models.Aqo
                 first = false;
             }
             Params.Add(new Param(0xFD));
+            Data = GenerateData.ToArray();
         }
 
         public IEnumerable<VSETData> GenerateData

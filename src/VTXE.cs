@@ -63,6 +63,7 @@ namespace Models.Aqo
             }
             // With no entries the chunk holds only the 0xFD end marker.
             Params.Add(new Param(0xFD));
+            Data = GenerateData.ToArray();
         }
 
         /// <summary>
