@@ -86,6 +86,14 @@ namespace Models.Aqo
 				int idx_SHAD = int.Parse(match.Groups[3].Value);
 				int idx_TSET = int.Parse(match.Groups[4].Value);
 
+				// A name whose indices match no existing mesh has no vertex layout to copy, so it is
+				// skipped with a warning.
+				if(!MESHBlock.Data.Any(j => j.IndexMATE==idx_MATE && j.IndexREND==idx_REND && j.IndexSHAD==idx_SHAD && j.IndexTSET==idx_TSET))
+				{
+					AddMessage("Warning: 対応するメッシュのないメッシュを無視しました({0})", m.Name);
+					continue;
+				}
+
 				// 接線ベクトルの計算
 				for(int i=0; i<m.FaceCount; i++)
 				{
@@ -128,8 +136,7 @@ namespace Models.Aqo
 
 				// スキンセットの種類を調べる
 				var skins = new ImportSkinSet();
-				// Every existing mesh with the same four indices feeds skin weights, so a name
-				// matching no mesh gives an empty skin set and the import is unskinned.
+				// Every existing mesh with the same four indices feeds skin weights.
 				foreach(MESH.MESHData md in MESHBlock.Data.Where(j => j.IndexMATE==idx_MATE && j.IndexREND==idx_REND && j.IndexSHAD==idx_SHAD && j.IndexTSET==idx_TSET))
 				{
 					VSET.VSETData v = VSETBlock.Data[md.IndexVSET];
@@ -220,8 +227,7 @@ namespace Models.Aqo
 			int o = 0;
 			foreach(ImportMesh i in imports)
 			{
-				// md is null when no existing mesh matches, but imports only hold meshes whose
-				// indices passed the same match test while skins were gathered.
+				// Imports only hold meshes whose indices matched an existing mesh above.
 				MESH.MESHData md = MESHBlock.Data.FirstOrDefault(j => j.IndexMATE==i.IndexMATE && j.IndexREND==i.IndexREND && j.IndexSHAD==i.IndexSHAD && j.IndexTSET==i.IndexTSET);
 				// The new vertex set reuses the element layout and vertex size of the matched
 				// mesh, so the output keeps the source byte layout.

@@ -25,12 +25,12 @@ namespace Models.Aqo.Tests
         {
             var dir = TestModel.NewFolder();
             File.WriteAllBytes(Path.Combine(dir, "model.aqo"), TestModel.Bytes(true, true, TestModel.Chunks()));
-            var obj = Save(dir, "mesh.obj", Vertices + "f 1/1/1 2/2/1 3/3/1\no body_0_0_0_0\nf 1/1/1 2/2/1 3/3/1\nf 2/2/1 4/4/1 3/3/1\no bad\nf 1/1/1 2/2/1 3/3/1\n");
+            var obj = Save(dir, "mesh.obj", Vertices + "f 1/1/1 2/2/1 3/3/1\no body_0_0_0_0\nf 1/1/1 2/2/1 3/3/1\nf 2/2/1 4/4/1 3/3/1\no bad\nf 1/1/1 2/2/1 3/3/1\no none_1_0_0_0\nf 1/1/1 2/2/1 3/3/1\n");
             var importer = new ObjImporter(new Config { Debug = true });
 
             Assert.True(importer.Import(obj, AFPFile.FromFile(Path.Combine(dir, "model.aqo"))));
 
-            Assert.Equal(new[] { "Warning: 無名のメッシュを無視しました", "Warning: 無効な名前のメッシュを無視しました(bad)" }, importer.Messages);
+            Assert.Equal(new[] { "Warning: 無名のメッシュを無視しました", "Warning: 無効な名前のメッシュを無視しました(bad)", "Warning: 対応するメッシュのないメッシュを無視しました(none_1_0_0_0)" }, importer.Messages);
             Assert.True(File.Exists(Path.Combine(dir, "mesh.imp.txt")));
             var saved = AFPFile.FromFile(Path.Combine(dir, "mesh.aqp"));
             var vset = Assert.Single(saved.VSET.Data);
