@@ -323,8 +323,6 @@ namespace Models.Aqo
 					var b4 = System.BitConverter.GetBytes(b);
 
 					var t = tc.GetTangent(v, n, u0);
-					// Binormal is computed but tangent and binormal channels are written as zero
-					// below.
 					var bi = SlimDX.Vector3.Normalize(SlimDX.Vector3.Cross(n, t));
 
 					// Only channels present in the copied layout are written; a missing channel
@@ -350,14 +348,14 @@ namespace Models.Aqo
 							va.NZ[j] = n.Z;
 							break;
 						case 0x0020: // 接線
-							va.TX[j] = 0.0f;
-							va.TY[j] = 0.0f;
-							va.TZ[j] = 0.0f;
+							va.TX[j] = t.X;
+							va.TY[j] = t.Y;
+							va.TZ[j] = t.Z;
 							break;
 						case 0x0021: // 従法線
-							va.BX[j] = 0.0f;
-							va.BY[j] = 0.0f;
-							va.BZ[j] = 0.0f;
+							va.BX[j] = bi.X;
+							va.BY[j] = bi.Y;
+							va.BZ[j] = bi.Z;
 							break;
 						// The bone index int is split into its four little-endian bytes, one per
 						// influence slot.

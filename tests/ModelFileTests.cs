@@ -20,11 +20,11 @@ namespace Models.Aqo.Tests
             Assert.Equal(4, f.OBJC.TotalNumVert);
             Assert.Equal(7u, f.OBJC.GetParamAs<uint>(0x0910));
             var vset = Assert.Single(f.VSET.Data);
-            Assert.Equal(new uint[] { 52, 5, 4 }, new[] { vset.VertSize, vset.NumElem, vset.NumVert });
+            Assert.Equal(new uint[] { 76, 7, 4 }, new[] { vset.VertSize, vset.NumElem, vset.NumVert });
             Assert.Equal(TestModel.Palette, vset.Bones);
             Assert.Equal(new ushort[] { 0, 1, 2, 3 }, Assert.Single(f.PSET.Data).Indices);
             Assert.Equal(3u, Assert.Single(f.MESH.Data)._09B0);
-            Assert.Equal(5, Assert.Single(f.VTXE).Data.Length);
+            Assert.Equal(7, Assert.Single(f.VTXE).Data.Length);
             Assert.Equal(TestModel.Vertices(), Assert.Single(f.VTXL)._89BA);
             Assert.Equal(new Vector4(1, 0.5f, 0.25f, 1), f.MATE.Data[0]._4A30);
             Assert.Equal(2.5f, f.MATE.Data[0]._0A35);

@@ -47,6 +47,15 @@ namespace Models.Aqo.Tests
                 Assert.Equal(TestModel.BoneIndices[j].Select(b => TestModel.Palette[b]), bones);
                 Assert.Equal(TestModel.Weights[j], new[] { va.W0[j], va.W1[j], va.W2[j], va.W3[j] });
             }
+            // Vertex 0 lies on the first face only, whose u runs along (0.8, -0.1, 0); the binormal
+            // is the normal crossed with the tangent.
+            var t = Vector3.Normalize(new Vector3(0.8f, -0.1f, 0));
+            var expectedFrame = new[] { t.X, t.Y, 0, -t.Y, t.X, 0 };
+            var frame = new[] { va.TX[0], va.TY[0], va.TZ[0], va.BX[0], va.BY[0], va.BZ[0] };
+            for (int i = 0; i < 6; i++)
+            {
+                Assert.Equal(expectedFrame[i], frame[i], 5);
+            }
         }
 
         [Fact]

@@ -8,7 +8,8 @@ namespace Models.Aqo.Tests
 {
     /// <summary>
     /// Lays out a small model byte by byte: one skinned vertex set of four vertices (a quad drawn
-    /// as one strip) with the bone palette 10, 20, and one block of each other kind.
+    /// as one strip, with zero tangents and binormals) with the bone palette 10, 20, and one block
+    /// of each other kind.
     /// </summary>
     static class TestModel
     {
@@ -16,7 +17,7 @@ namespace Models.Aqo.Tests
         public static readonly float[][] Positions = { new[] { 0f, 0, 0 }, new[] { 1f, 0, 0 }, new[] { 0f, 1, 0 }, new[] { 1f, 1, 0 } };
         public static readonly byte[][] BoneIndices = { new byte[] { 0, 1, 0, 0 }, new byte[] { 1, 0, 0, 0 }, new byte[] { 0, 0, 0, 0 }, new byte[] { 1, 0, 0, 0 } };
         public static readonly float[][] Weights = { new[] { 0.75f, 0.25f, 0, 0 }, new[] { 1f, 0, 0, 0 }, new[] { 1f, 0, 0, 0 }, new[] { 0.5f, 0.5f, 0, 0 } };
-        public const int VertSize = 52;
+        public const int VertSize = 76;
 
         static byte[] Entry(int id, int type, params byte[] value)
         {
@@ -77,6 +78,7 @@ namespace Models.Aqo.Tests
                 v.AddRange(Floats(0, 0, 1));
                 v.AddRange(BoneIndices[i]);
                 v.AddRange(Floats(Positions[i][0], Positions[i][1]));
+                v.AddRange(Floats(0, 0, 0, 0, 0, 0));
             }
             return v.ToArray();
         }
@@ -88,9 +90,9 @@ namespace Models.Aqo.Tests
             {
                 Chunk("ROOT", 0, Text(0x00, "hand made")),
                 Chunk("OBJC", 0, Int(0x15, 0x08, 4), Int(0x14, 0x09, 4), Int(0x16, 0x08, 1), Int(0x24, 0x09, 1), Int(0x25, 0x09, 1), Int(0x17, 0x09, 1), Int(0x10, 0x09, 7)),
-                Chunk("VSET", 2, FC, Int(0xB6, 0x09, VertSize), Int(0xBF, 0x09, 5), Int(0xB9, 0x09, 4), Int(0xC4, 0x09, 0), Int(0xBD, 0x08, 2),
+                Chunk("VSET", 2, FC, Int(0xB6, 0x09, VertSize), Int(0xBF, 0x09, 7), Int(0xB9, 0x09, 4), Int(0xC4, 0x09, 0), Int(0xBD, 0x08, 2),
                     Array(0xBE, 0x86, 2, Palette.SelectMany(BitConverter.GetBytes).ToArray()), Int(0xC8, 0x09, 0), Int(0xCC, 0x09, 0), Int(0xC9, 0x09, 0), FD),
-                Chunk("VTXE", 0, Elements(0x00, 3, 0, 0x01, 4, 12, 0x02, 3, 28, 0x0B, 5, 40, 0x10, 2, 44)),
+                Chunk("VTXE", 0, Elements(0x00, 3, 0, 0x01, 4, 12, 0x02, 3, 28, 0x0B, 5, 40, 0x10, 2, 44, 0x20, 3, 52, 0x21, 3, 64)),
                 Chunk("VTXL", 0, Array(0xBA, 0x89, verts.Length / 4, verts)),
                 Chunk("PSET", 0, FC, Int(0xC6, 0x09, 8448), Int(0xBB, 0x09, 1), Int(0xBC, 0x09, 4), Int(0xB7, 0x09, 4),
                     Array(0xB8, 0x86, 4, new byte[] { 0, 0, 1, 0, 2, 0, 3, 0 }), Int(0xC5, 0x09, 0), FD),
