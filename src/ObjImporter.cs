@@ -88,7 +88,8 @@ namespace Models.Aqo
 
 				// A name whose indices match no existing mesh has no vertex layout to copy, so it is
 				// skipped with a warning.
-				if(!MESHBlock.Data.Any(j => j.IndexMATE==idx_MATE && j.IndexREND==idx_REND && j.IndexSHAD==idx_SHAD && j.IndexTSET==idx_TSET))
+				MESH.MESHData[] matches = MESHBlock.Data.Where(j => j.IndexMATE==idx_MATE && j.IndexREND==idx_REND && j.IndexSHAD==idx_SHAD && j.IndexTSET==idx_TSET).ToArray();
+				if(matches.Length == 0)
 				{
 					AddMessage("Warning: 対応するメッシュのないメッシュを無視しました({0})", m.Name);
 					continue;
@@ -137,7 +138,7 @@ namespace Models.Aqo
 				// スキンセットの種類を調べる
 				var skins = new ImportSkinSet();
 				// Every existing mesh with the same four indices feeds skin weights.
-				foreach(MESH.MESHData md in MESHBlock.Data.Where(j => j.IndexMATE==idx_MATE && j.IndexREND==idx_REND && j.IndexSHAD==idx_SHAD && j.IndexTSET==idx_TSET))
+				foreach(MESH.MESHData md in matches)
 				{
 					VSET.VSETData v = VSETBlock.Data[md.IndexVSET];
 					PSET.PSETData p = PSETBlock.Data[md.IndexPSET];
