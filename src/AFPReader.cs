@@ -37,7 +37,6 @@ namespace Models.Aqo
 			// LoadHeaders leaves the stream positioned just past the returned tag.
 			var t = LoadHeaders(data);
 
-			var Reader = this.Reader;
 			if (Reader.BaseStream is FileStream)
 			{
 				data.FileName = ((FileStream)Reader.BaseStream).Name;
@@ -90,17 +89,15 @@ namespace Models.Aqo
 		void LoadChunks(AFPFile data)
 		{
 			var br = this.Reader;
-			var Reader = this.Reader;
-			var V = Reader.BaseStream;
 			// When Size1 is zero the whole stream is read; otherwise the end is the current
 			// position plus Size1, minus the 16 bytes already read.
 			var end = data.Size1 == 0 ? br.BaseStream.Length : data.Size1 + br.BaseStream.Position - 16;
 			// The loop continues only while more than 16 bytes remain before the end, so a shorter
 			// tail is never read as a chunk.
-			while (V.Position < end - 16)
+			while (br.BaseStream.Position < end - 16)
 			{
 				var d = new vtc0();
-				d.Position = V.Position;
+				d.Position = br.BaseStream.Position;
 				d.Type = Encoding.ASCII.GetString(br.ReadBytes(4));
 				d.Size = br.ReadInt32();
 				d.SubType = Encoding.ASCII.GetString(br.ReadBytes(4));
