@@ -233,8 +233,7 @@ namespace Models.Aqo
 				// The new vertex set reuses the element layout and vertex size of the matched
 				// mesh, so the output keeps the source byte layout.
 				VSET.VSETData vd = VSETBlock.Data[md.IndexVSET];
-				VTXE          ed = VTXEBlocks[md.IndexVSET];
-				VTXE          ve = ed;
+				VTXE          ve = VTXEBlocks[md.IndexVSET];
 				VTXL          vl = new VTXL();
 				PSET.PSETData pt = new PSET.PSETData();
 				VSET.VSETData vt = new VSET.VSETData();
@@ -271,7 +270,7 @@ namespace Models.Aqo
 				if(i.Skinning)
 				{
 					// A single bone is written to the scalar field and several to the array field,
-					// mirroring how they were read at line 128.
+					// mirroring how they are read above.
 					vt.Params.Add(new Param(0x08BD, i.Bones.Count));
 					if(i.Bones.Count == 1)
 						vt.Params.Add(new Param(0x06BE, (ushort)i.Bones.Keys.First()));
@@ -321,10 +320,10 @@ namespace Models.Aqo
 					var b = i.MeshBuilder.Vertices[j].Item5;
 					var w = i.MeshBuilder.Vertices[j].Item6;
 
-					var b4 = System.BitConverter.GetBytes(b);
+					var b4 = BitConverter.GetBytes(b);
 
 					var t = tc.GetTangent(v, n, u0);
-					var bi = SlimDX.Vector3.Normalize(SlimDX.Vector3.Cross(n, t));
+					var bi = Vector3.Normalize(Vector3.Cross(n, t));
 
 					// Only channels present in the copied layout are written; a missing channel
 					// keeps the zero bytes of the fresh buffer.
@@ -332,45 +331,45 @@ namespace Models.Aqo
 					{
 						switch(data.Usage)
 						{
-						case 0x0000: // 座標
+						case (uint)VTXE.EnumData.Position: // 座標
 							va.PX[j] = v.X;
 							va.PY[j] = v.Y;
 							va.PZ[j] = v.Z;
 							break;
-						case 0x0001: // ウェイト
+						case (uint)VTXE.EnumData.BoneWeights: // ウェイト
 							va.W0[j] = w.X;
 							va.W1[j] = w.Y;
 							va.W2[j] = w.Z;
 							va.W3[j] = w.W;
 							break;
-						case 0x0002: // 法線
+						case (uint)VTXE.EnumData.Normal: // 法線
 							va.NX[j] = n.X;
 							va.NY[j] = n.Y;
 							va.NZ[j] = n.Z;
 							break;
-						case 0x0020: // 接線
+						case (uint)VTXE.EnumData.Tangent: // 接線
 							va.TX[j] = t.X;
 							va.TY[j] = t.Y;
 							va.TZ[j] = t.Z;
 							break;
-						case 0x0021: // 従法線
+						case (uint)VTXE.EnumData.Binormal: // 従法線
 							va.BX[j] = bi.X;
 							va.BY[j] = bi.Y;
 							va.BZ[j] = bi.Z;
 							break;
 						// The bone index int is split into its four little-endian bytes, one per
 						// influence slot.
-						case 0x000B: // インデクス
+						case (uint)VTXE.EnumData.BoneIndices: // インデクス
 							va.B0[j] = b4[0];
 							va.B1[j] = b4[1];
 							va.B2[j] = b4[2];
 							va.B3[j] = b4[3];
 							break;
-						case 0x0010: // Texcoord0
+						case (uint)VTXE.EnumData.Texcoords:
 							va.U0[j] = u0.X;
 							va.V0[j] = u0.Y;
 							break;
-						case 0x0011: // Texcoord1
+						case (uint)VTXE.EnumData.Texcoords1:
 							va.U1[j] = u1.X;
 							va.V1[j] = u1.Y;
 							break;
