@@ -29,14 +29,14 @@ namespace Models.Aqo
             : base()
         {
             this.Params.Clear();
-            var sIndex = true;
+            var first = true;
             foreach (var d in data)
             {
                 // GenerateData skips 252 and yields on 254, so this layout reads back into the
                 // same number of records.
-                this.Params.Add(new Param((ushort)(sIndex ? 252 : 254)));
+                this.Params.Add(new Param((ushort)(first ? 252 : 254)));
                 this.Params.AddRange(d.Params);
-                sIndex = false;
+                first = false;
             }
             Data = this.GenerateData.ToArray();
         }
