@@ -97,11 +97,11 @@ namespace Models.Aqo
             /// <summary>
             /// Alias for tag 0x0943, the same value as _0943.
             /// </summary>
-            public uint AlpheBlendEnable { get { return this.GetParamAs<uint>(0x0943); } set { this.SetParam<uint>(0x0943, value); } }
+            public uint AlphaBlendEnable { get { return this.GetParamAs<uint>(0x0943); } set { this.SetParam<uint>(0x0943, value); } }
             /// <summary>
             /// Alias for tag 0x094D, the same value as _094D.
             /// </summary>
-            public uint AlpaRef { get { return this.GetParamAs<uint>(0x094D); } set { this.SetParam<uint>(0x094D, value); } }
+            public uint AlphaRef { get { return this.GetParamAs<uint>(0x094D); } set { this.SetParam<uint>(0x094D, value); } }
         }
     }
 }

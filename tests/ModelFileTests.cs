@@ -29,7 +29,7 @@ namespace Models.Aqo.Tests
             Assert.Equal(new Vector4(1, 0.5f, 0.25f, 1), f.MATE.Data[0]._4A30);
             Assert.Equal(2.5f, f.MATE.Data[0]._0A35);
             Assert.Equal("blinn", f.MATE.Data[0]._0239);
-            Assert.Equal(1u, f.REND.Data[0].AlpheBlendEnable);
+            Assert.Equal(1u, f.REND.Data[0].AlphaBlendEnable);
             Assert.Equal("0100p", f.SHAD.Data[0]._0291);
             Assert.Single(f.SHAP);
             Assert.Equal(new Vector3(1, 2, 3), f.TSTA.Data[0]._4A63);
