@@ -44,10 +44,8 @@ namespace Models.Aqo
                         case 0x0938:
                         case 0x0239:
                         case 0x023A:
-                        // Written in short hex form; same values as 0x0A36 and 0x0A35 used by the
-                        // properties.
-                        case 0xA36:
-                        case 0xA35:
+                        case 0x0A36:
+                        case 0x0A35:
                         case 0x4A30:
                         case 0x4A31:
                         case 0x4A32:
@@ -74,8 +72,8 @@ namespace Models.Aqo
             public Vector4 _4A32 { get { return this.GetParamAs<Vector4>(0x4A32); } set { this.SetParam<Vector4>(0x4A32, value); } }
             public Vector4 _4A33 { get { return this.GetParamAs<Vector4>(0x4A33); } set { this.SetParam<Vector4>(0x4A33, value); } }
             public uint _0934 { get { return this.GetParamAs<uint>(0x0934); } set { this.SetParam<uint>(0x0934, value); } }
-            public float _0A35 { get { return this.GetParamAs<float>(0xA35); } set { this.SetParam<float>(0xA35, value); } }
-            public float _0A36 { get { return this.GetParamAs<float>(0xA36); } set { this.SetParam<float>(0xA36, value); } }
+            public float _0A35 { get { return this.GetParamAs<float>(0x0A35); } set { this.SetParam<float>(0x0A35, value); } }
+            public float _0A36 { get { return this.GetParamAs<float>(0x0A36); } set { this.SetParam<float>(0x0A36, value); } }
             public uint _0937 { get { return this.GetParamAs<uint>(0x0937); } set { this.SetParam<uint>(0x0937, value); } }
             public uint _0938 { get { return this.GetParamAs<uint>(0x0938); } set { this.SetParam<uint>(0x0938, value); } }
             /// <summary>
