@@ -219,12 +219,6 @@ namespace Models.Aqo
 			if(imports.Count == 0) throw new Exception("インポート可能なメッシュデータがありません");
 
 			// 各インポートデータから、出力に必要なデータを復元してみる
-			vtxes  = new List<VTXE>();
-			vtxls  = new List<VTXL>();
-			psets  = new List<PSET.PSETData>();
-			vsets  = new List<VSET.VSETData>();
-			meshes = new List<MESH.MESHData>();
-
 			int o = 0;
 			foreach(ImportMesh i in imports)
 			{
